@@ -44,18 +44,12 @@ public class KNmNcunoTests : IDisposable
     }
 
     [Fact]
-    public void ProgramLogin_Conecta_E_Inicia_Sesion()
+    public void ProgramLogin_Conecta_E_Inicia_Sesion_O_Devuelve_1_Con_El_Error_Del_Servidor()
     {
         object datos;
         string error;
         Assert.Equal(0, kactus.ProgramLogin(new object[] { "usuario", "clave" }, out datos, out error));
         Assert.Equal(new object[] { "usuario", "clave" }, (object[])datos);
-    }
-
-    [Fact]
-    public void ProgramLogin_Rechazado_Devuelve_1_Con_El_Error_Del_Servidor()
-    {
-        string error;
         Assert.Equal(1, Login("", out error));
         Assert.Equal("Falta el usuario", error);
     }

@@ -69,8 +69,7 @@ namespace KNmNcunoBD
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                resultado = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return resultado == null ? DBNull.Value : resultado;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -324,13 +323,13 @@ namespace KNmNcunoBD
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -522,10 +521,7 @@ namespace KNmNcunoBD
             {
                 InicializaServer();
 
-                object[] pData = (object[])pDataIN;
-                int resultado = com.EjecutarSQL(pData, out pDataAux, out pStError);
-                pDataOUT = pDataAux;
-                return resultado; 
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

@@ -52,6 +52,10 @@ public class KNmNcunoTests : IDisposable
         Assert.Equal(new object[] { "usuario", "clave" }, (object[])datos);
         Assert.Equal(1, Login("", out error));
         Assert.Equal("Falta el usuario", error);
+        // Sin conexión con el servidor, el login falla con el texto del error
+        ReiniciarServidor();
+        Assert.Equal(1, Login("usuario", out error));
+        Assert.NotEqual("", error);
     }
 
     [Fact]
@@ -172,9 +176,14 @@ public class KNmNcunoTests : IDisposable
         Assert.Equal("SELECT 1", Encoding.UTF8.GetString((byte[])paquete));
         ReiniciarServidor();
 
+        // En Mono la primera llamada tras caer el servidor falla con TimeoutException:
+        // EjecutarSQL y AS_ApplyUpdates vuelven a conectar pero no repiten el envío
         object datos;
+        Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => kactus.EjecutarSQL(new object[] { "SELECT 2" }, out datos, out error)).Message);
         Assert.Equal(0, kactus.EjecutarSQL(new object[] { "SELECT 2" }, out datos, out error));
         Assert.Equal(new object[] { "SELECT 2" }, (object[])datos);
+        ReiniciarServidor();
+        Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => kactus.AS_ApplyUpdates("PrvTextQuery", new byte[] { 1 }, -1, out registros, ref owner)).Message);
     }
 
     [Fact]

@@ -450,9 +450,8 @@ namespace KNmNcunoBD
         public int GenerarRMT(object pDataIN) {
             try
             {
-                object[] pDataOUT = (object[])pDataIN;
-                int resultado = com.GenerarRMT(pDataOUT);
-                return resultado;
+                object[] pData = (object[])pDataIN;
+                return com.GenerarRMT(pData);
             }
 		    catch (FaultException ex)
 			{
